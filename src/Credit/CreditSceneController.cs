@@ -3,6 +3,7 @@ using Seldalia.AppCommon.Pagination;
 using Seldalia.AppCommon.RuntimeData;
 using Seldalia.AppCommon.SceneLoad;
 using Seldalia.AppCommon.System;
+using Seldalia.DXApp.System;
 using System;
 using System.Threading.Tasks;
 using UnityEngine;

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Seldalia.AppCommon.RuntimeDevice;
 using Seldalia.AppCommon.System;
 using Seldalia.DXApp.RuntimeData;
+using Seldalia.DXApp.System;
 using Seldalia.AppCommon.CommonDialog;
 using Seldalia.AppCommon.SceneLoad;
 using Seldalia.AppCommon.UserInput;
@@ -232,12 +233,12 @@ namespace Seldalia.DXApp.Soundtrack
                 SingletonMonoBehaviour<MouseUIManager>.Instance.HideMouseUI();
             }
 
-            // The mouse UI is hidden first; moving to the Talent scene happens only if the dialog
-            // is confirmed.
+            // The mouse UI is hidden first; moving to the top scene happens only if the dialog is
+            // confirmed.
             var commonDialogModel = new CommonDialogModel(
                     () =>
                     {
-                        SingletonMonoBehaviour<SceneLoadManager>.Instance.LoadScene(SceneKind.Talent);
+                        SingletonMonoBehaviour<SceneLoadManager>.Instance.LoadScene((int)DXAppConstant.SceneId.TopScene);
                     },
                     () =>
                     {

@@ -1,7 +1,8 @@
 namespace Seldalia.DXApp.Soundtrack
 {
-    using System;
+    using global::System;
     using AppCommon.RuntimeDevice;
+    using DXApp.Sample;
     using DXApp.SoundtrackExport;
     using UnityEngine;
     using UnityEngine.UI;
@@ -26,8 +27,8 @@ namespace Seldalia.DXApp.Soundtrack
         // 実行するインスタンス作成
         public void Init(SoundInfoMasterData masterData)
         {
-            // Only PC and PS4 get an exporter; on any other model the whole export object is
-            // hidden and no click listener is added.
+            // Only PC, PS4 and the editor get an exporter; on any other model the whole export
+            // object is hidden and no click listener is added.
             switch (Singleton<RuntimeDeviceManager>.Instance.DeviceModel)
             {
                 case DeviceModelType.PC:
@@ -35,6 +36,9 @@ namespace Seldalia.DXApp.Soundtrack
                     break;
                 case DeviceModelType.PS4:
                     this.SoundtrackExport = new PS4SoundtrackExport();
+                    break;
+                case DeviceModelType.Editor:
+                    this.SoundtrackExport = new SampleSoundtrackExport();
                     break;
                 default:
                     this.gameObject.SetActive(false); // 書き出しボタン非表示

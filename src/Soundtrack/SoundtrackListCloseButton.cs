@@ -1,6 +1,6 @@
 namespace Seldalia.DXApp.Soundtrack
 {
-    using System;
+    using global::System;
     using UnityEngine;
     using UnityEngine.UI;
 

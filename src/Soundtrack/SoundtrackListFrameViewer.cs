@@ -2,7 +2,7 @@ using System.Collections;
 
 namespace Seldalia.DXApp.Soundtrack
 {
-    using System;
+    using global::System;
     using UnityEngine;
     using UnityEngine.UI;
     using AppCommon.AutoVisibility;

@@ -190,7 +190,7 @@ namespace Seldalia.DXApp.Soundtrack
         /// <summary>
         /// 再生中の音源の情報を更新するコルーチン処理
         /// </summary>
-        private System.Collections.IEnumerator UpdateProcessPlayingSoundSource()
+        private global::System.Collections.IEnumerator UpdateProcessPlayingSoundSource()
         {
             // Runs once per frame. It ends when the source reaches PlayTime while no load is
             // pending, and the pending-load check keeps a track change from also advancing. It

@@ -5,7 +5,6 @@ using Seldalia.AppCommon.System;
 using Seldalia.DXApp.Soundtrack;
 using Seldalia.DXApp.System;
 using Seldalia.AppCommon.Extension;
-using Seldalia.DXApp.Constant.Master;
 using UnityEngine;
 using CommonDialogModel = Seldalia.AppCommon.CommonDialog.CommonDialogModel;
 using System;

@@ -3,7 +3,6 @@ using System.Text;
 using Seldalia.AppCommon.CommonDialog;
 using Seldalia.AppCommon.Extension;
 using Seldalia.AppCommon.System;
-using Seldalia.DXApp.Constant.Master;
 using UnityEngine;
 using CommonDialogModel = Seldalia.AppCommon.CommonDialog.CommonDialogModel;
 using System;

@@ -1,0 +1,115 @@
+using System;
+using System.Threading.Tasks;
+using Seldalia.AppCommon.AssetLoader;
+using Seldalia.AppCommon.MouseUI;
+using Seldalia.AppCommon.RuntimeData;
+using Seldalia.AppCommon.RuntimeDevice;
+using Seldalia.AppCommon.System;
+using UnityEngine;
+using UnityEngine.U2D;
+using UnityEngine.UI;
+
+namespace Seldalia.AppCommon.Pagination
+{
+    /// <summary>
+    /// スプライトアトラスのスプライトをページとして1枚ずつ表示するクラス
+    /// </summary>
+    public class PaginationController : MonoBehaviour
+    {
+        [SerializeField]
+        private Image pageImage;
+        [SerializeField]
+        private Image backgroundImage;
+        [SerializeField]
+        private Color backgroundDefaultColor;
+        [SerializeField]
+        private Text pageNumberText;
+        [SerializeField]
+        private PaginationInputViewer inputViewer;
+
+        private string LoadedSpriteAtlasPath { get; set; }
+        private Sprite[] PageSprites { get; set; }
+
+        /// <summary>
+        /// AssetPathManager のページを読み込み、選択中のページを表示して入力を受け付ける
+        /// </summary>
+        /// <param name="backAction">戻る操作で実行するアクション</param>
+        /// <param name="isArt">アートワークの時はページ番号を表示する</param>
+        public async Task Init(Action backAction, bool isArt)
+        {
+            RemoveSpriteAtlas();
+            string loadPath = Singleton<AssetPathManager>.Instance.PaginationSpriteAtlasPath;
+            var spriteAtlas = await Singleton<AssetLoadManager>.Instance.LoadAsset<SpriteAtlas>(loadPath);
+            LoadedSpriteAtlasPath = loadPath;
+            PageSprites = new Sprite[spriteAtlas.spriteCount];
+            spriteAtlas.GetSprites(PageSprites);
+
+            pageNumberText.gameObject.SetActive(isArt);
+            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage);
+
+            inputViewer.Init(PreviousPage, NextPage, backAction);
+            inputViewer.Active();
+
+            if (Singleton<RuntimeDeviceManager>.Instance.IsRuntimeOnPC())
+            {
+                var mouseUIManager = SingletonMonoBehaviour<MouseUIManager>.Instance;
+                mouseUIManager.SetActivePaginationMouseUI(true);
+                mouseUIManager.SetPaginationAction(PreviousPage, NextPage);
+                mouseUIManager.SetBackToTopSceneAction(backAction);
+                mouseUIManager.SetActiveBackToTopSceneButton(true);
+                mouseUIManager.ShowMouseUI();
+            }
+        }
+
+        /// <summary>
+        /// 入力を受け付けないようにする
+        /// </summary>
+        public void InactiveArtImageInputViewer()
+        {
+            inputViewer.Inactive();
+        }
+
+        /// <summary>
+        /// 背景色を既定の色に戻す
+        /// </summary>
+        public void UpdatePaginationBackgroundImageDefaultColor()
+        {
+            backgroundImage.color = backgroundDefaultColor;
+        }
+
+        private void PreviousPage()
+        {
+            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage - 1);
+        }
+
+        private void NextPage()
+        {
+            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage + 1);
+        }
+
+        /// <summary>
+        /// ページを表示する (最初と最後のページで止まる)
+        /// </summary>
+        private void ShowPage(int page)
+        {
+            page = Mathf.Clamp(page, 0, PageSprites.Length - 1);
+            Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage = page;
+            pageImage.sprite = PageSprites[page];
+            pageNumberText.text = string.Format("{0} / {1}", page + 1, PageSprites.Length);
+        }
+
+        private void RemoveSpriteAtlas()
+        {
+            if (LoadedSpriteAtlasPath != null)
+            {
+                Singleton<AssetLoadManager>.Instance.RemoveAssetReference(LoadedSpriteAtlasPath);
+                LoadedSpriteAtlasPath = null;
+            }
+        }
+
+        private void OnDestroy()
+        {
+            RemoveSpriteAtlas();
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
+using Steamworks;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DXApp.Tests
+{
+    /// <summary>
+    /// Runs the player with typed commands, as a person would, and returns what it printed. Each run
+    /// loads the app and the engine afresh (like a new start of the app); only the Steam stand-in is
+    /// shared, so that the test's own call decides whether the run is paid.
+    /// </summary>
+    public static class PlayerRun
+    {
+        private static readonly string[] Fresh = { "DXApp.Player", "DXApp", "UnityEngine" };
+
+        public static string Play(string args, bool paid, params string[] commands)
+        {
+            SteamApps.IsSubscribedForTest = paid;
+            var context = new FreshContext();
+            var player = context.LoadFromAssemblyName(new AssemblyName("DXApp.Player")).GetType("DXApp.Player.Player");
+            var output = new StringWriter();
+            var input = new StringReader(string.Join("\n", commands.Append("quit")));
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    player.GetMethod("Run").Invoke(null, new object[] { args.Split(' ', StringSplitOptions.RemoveEmptyEntries), input, output });
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            });
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the player did not end");
+            context.Unload();
+            Assert.Null(failure);
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// The text printed by the last `show` before the command that follows it.
+        /// </summary>
+        public static string LastShow(string output)
+        {
+            var start = output.LastIndexOf("> show\n", StringComparison.Ordinal);
+            Assert.True(start >= 0, "no show in the output");
+            var end = output.IndexOf("\n> ", start + 1, StringComparison.Ordinal);
+            return end < 0 ? output.Substring(start) : output.Substring(start, end - start);
+        }
+
+        private sealed class FreshContext : AssemblyLoadContext
+        {
+            public FreshContext() : base(isCollectible: true)
+            {
+            }
+
+            protected override Assembly Load(AssemblyName name)
+            {
+                return Fresh.Contains(name.Name)
+                    ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"))
+                    : null;
+            }
+        }
+    }
+}

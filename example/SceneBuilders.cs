@@ -137,7 +137,8 @@ namespace DXApp.Player
             var slidingArea = Node("SlidingArea", scrollbarObject, 20, 400);
             var handle = Node("Handle", slidingArea, 20, 160);
             Add<Image>(handle);
-            var scrollbar = Add<Scrollbar>(scrollbarObject, "handleRect", handle.transform);
+            var scrollbar = Add<Scrollbar>(scrollbarObject);
+            scrollbar.handleRect = (RectTransform)handle.transform;
             var skip = Node("SkipButtons", list);
             var skipPrevious = MakeButton("SkipPreviousButton", skip);
             var skipNext = MakeButton("SkipNextButton", skip);

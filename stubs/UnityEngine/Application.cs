@@ -46,9 +46,8 @@ namespace UnityEngine
     /// <summary>The display (1920x1080) and the window; changes apply at the start of the next frame.</summary>
     public sealed class Screen
     {
-        private static int pendingWidth, pendingHeight;
-        private static FullScreenMode mode, pendingMode;
-        private static bool hasPending;
+        private static (int width, int height, FullScreenMode mode)? pending;
+        private static FullScreenMode mode;
         public static Resolution currentResolution { get; private set; }
         public static int width { get; private set; }
         public static int height { get; private set; }
@@ -56,7 +55,7 @@ namespace UnityEngine
         public static FullScreenMode fullScreenMode
         {
             get { return mode; }
-            set { SetResolution(hasPending ? pendingWidth : width, hasPending ? pendingHeight : height, value); }
+            set { SetResolution(pending?.width ?? width, pending?.height ?? height, value); }
         }
 
         public static bool fullScreen
@@ -65,30 +64,20 @@ namespace UnityEngine
             set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         }
 
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
-        {
-            pendingWidth = width;
-            pendingHeight = height;
-            pendingMode = fullscreenMode;
-            hasPending = true;
-        }
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode) { pending = (width, height, fullscreenMode); }
 
         internal static void ApplyPending()
         {
-            if (!hasPending) return;
-            hasPending = false;
-            width = pendingWidth;
-            height = pendingHeight;
-            mode = pendingMode;
+            if (pending == null) return;
+            (width, height, mode) = pending.Value;
+            pending = null;
         }
 
         internal static void Reset()
         {
             currentResolution = new Resolution { width = 1920, height = 1080 };
-            width = 1920;
-            height = 1080;
-            mode = FullScreenMode.Windowed;
-            hasPending = false;
+            (width, height, mode) = (1920, 1080, FullScreenMode.Windowed);
+            pending = null;
         }
     }
 

@@ -51,7 +51,9 @@ namespace DXApp.Player
             EngineHost.Boot(platform);
             SceneBuilders.BuildManagers();
             SceneBuilders.RegisterScenes();
-            EngineHost.Start((int)Enum.Parse<DXAppConstant.SceneId>(sceneName));
+            EngineHost.Start(sceneName == SceneBuilders.SampleSceneName
+                ? SceneBuilders.SampleSceneIndex
+                : (int)Enum.Parse<DXAppConstant.SceneId>(sceneName));
 
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>

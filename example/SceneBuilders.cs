@@ -30,6 +30,11 @@ namespace DXApp.Player
         public const int SampleSceneIndex = (int)DXAppConstant.SceneId.CreditScene + 1;
 
         /// <summary>
+        /// Name of the sample scene.
+        /// </summary>
+        public const string SampleSceneName = "SampleScene";
+
+        /// <summary>
         /// The managers that live through every scene.
         /// </summary>
         public static void BuildManagers()
@@ -77,8 +82,8 @@ namespace DXApp.Player
             EngineHost.RegisterScene((int)DXAppConstant.SceneId.ArtWorkScene, "ArtWorkScene", () => BuildPageScene<ArtWorkSceneController>("ArtWorkScene"));
             EngineHost.RegisterScene((int)DXAppConstant.SceneId.SoundtrackScene, "SoundtrackScene", BuildSoundtrackScene);
             EngineHost.RegisterScene((int)DXAppConstant.SceneId.CreditScene, "CreditScene", () => BuildPageScene<CreditSceneController>("CreditScene"));
-            EngineHost.RegisterScene(SampleSceneIndex, "SampleScene",
-                () => Add<SampleDialogViewer>(Node("SampleScene", null), "sampleDialogType", CommonDialogType.ConfirmationMessageWithCancel));
+            EngineHost.RegisterScene(SampleSceneIndex, SampleSceneName,
+                () => Add<SampleDialogViewer>(Node(SampleSceneName, null), "sampleDialogType", CommonDialogType.ConfirmationMessageWithCancel));
         }
 
         private static void BuildInitScene()

@@ -47,14 +47,11 @@ namespace DXApp.Tests
         }
 
         /// <summary>
-        /// The text printed by the last `show` before the command that follows it.
+        /// What each `show` printed, in order (index 0 is the first show).
         /// </summary>
-        public static string LastShow(string output)
+        public static string[] Shows(string output)
         {
-            var start = output.LastIndexOf("> show\n", StringComparison.Ordinal);
-            Assert.True(start >= 0, "no show in the output");
-            var end = output.IndexOf("\n> ", start + 1, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(start) : output.Substring(start, end - start);
+            return output.Split("> show\n").Skip(1).Select(part => part.Split("\n> ")[0]).ToArray();
         }
 
         private sealed class FreshContext : AssemblyLoadContext

@@ -41,7 +41,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays a clip: time advances each frame while playing, and it stops at the clip's end unless looping.</summary>
+    /// <summary>Plays a clip: time advances each frame while playing, and it stops at the clip's end (time = length) unless looping.</summary>
     public sealed class AudioSource : Behaviour
     {
         private float currentTime;
@@ -94,8 +94,15 @@ namespace UnityEngine
             }
             currentTime += deltaTime;
             if (currentTime < clip.length) return;
-            if (loop && clip.length > 0f) currentTime %= clip.length;
-            else Stop();
+            if (loop && clip.length > 0f)
+            {
+                currentTime %= clip.length;
+                return;
+            }
+            // At the end it stops and its time stays at the clip's length.
+            currentTime = clip.length;
+            isPlaying = false;
+            paused = false;
         }
     }
 

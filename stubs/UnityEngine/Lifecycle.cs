@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Threading;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -344,16 +345,20 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Loaded non-system assemblies, after loading the ones they reference.</summary>
+        /// <summary>
+        /// The app's assemblies: the non-system ones in the engine's load context (a test may load the app
+        /// several times side by side), after loading the ones they reference.
+        /// </summary>
         private static List<Assembly> AppAssemblies()
         {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !IsSystem(a.GetName().Name)).ToArray())
+            AssemblyLoadContext loadContext = AssemblyLoadContext.GetLoadContext(typeof(Engine).Assembly);
+            foreach (Assembly assembly in loadContext.Assemblies.Where(a => !IsSystem(a.GetName().Name)).ToArray())
             {
                 foreach (AssemblyName reference in assembly.GetReferencedAssemblies().Where(r => !IsSystem(r.Name)))
                 {
                     try
                     {
-                        Assembly.Load(reference);
+                        loadContext.LoadFromAssemblyName(reference);
                     }
                     catch (Exception)
                     {
@@ -361,7 +366,7 @@ namespace UnityEngine
                     }
                 }
             }
-            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !IsSystem(a.GetName().Name)).ToList();
+            return loadContext.Assemblies.Where(a => !IsSystem(a.GetName().Name)).ToList();
         }
 
         private static bool IsSystem(string name)

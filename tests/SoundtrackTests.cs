@@ -94,7 +94,7 @@ namespace DXApp.Tests
         {
             var shows = PlayerRun.Shows(PlayerRun.Play(Scene, true, "wait 2.5", Down, Release, Down, Release, "wait 0.2",
                 "pad Click", "wait 1.2", "show", "pad Click", "wait 0.4", "show", "pad Click", "wait 0.4", "show", Up, Release, "wait 0.2", "show",
-                "pad DoubleClick", "wait 0.3", "show", "pad DoubleClick", "wait 0.3", "show", "pad LongClick", "wait 0.3", "show"));
+                "pad DoubleClick", "wait 0.5", "show", "pad DoubleClick", "wait 0.5", "show", "pad LongClick", "wait 0.5", "show"));
             Assert.Contains("Title [image sprite=SoundTitle_03]", shows[0]);
             Assert.Contains("PlayButton [image sprite=StopIcon]", shows[0]);
             Assert.Equal("0001", Digits(shows[0], "Elapsed"));

@@ -4,8 +4,11 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using DXApp.Player;
+using Seldalia.AppCommon.SceneLoad;
+using Seldalia.DXApp.System;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 
 namespace DXApp.Tests
@@ -25,6 +28,34 @@ namespace DXApp.Tests
             SceneBuilders.BuildManagers();
             SceneBuilders.RegisterScenes();
             return log;
+        }
+
+        /// <summary>
+        /// Starts the app (paid) as it starts: InitScene, then the top scene.
+        /// </summary>
+        public static void StartAtTop()
+        {
+            Boot();
+            EngineHost.Start((int)DXAppConstant.SceneId.InitScene);
+            Pump(1.5f);
+        }
+
+        /// <summary>
+        /// Loads a scene as the app moves between them, and lets it start.
+        /// </summary>
+        public static void Load(DXAppConstant.SceneId scene, float seconds)
+        {
+            SceneLoadManager.Instance.LoadScene((int)scene);
+            Pump(seconds);
+        }
+
+        /// <summary>
+        /// Presses and releases an input from the gamepad.
+        /// </summary>
+        public static void Press(string binding, float x, float y)
+        {
+            EngineHost.Press(binding, Gamepad.current, new Vector2(x, y));
+            EngineHost.Release(binding, Gamepad.current);
         }
 
         public static void Pump(float seconds)

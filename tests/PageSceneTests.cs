@@ -1,7 +1,4 @@
-using Seldalia.AppCommon.SceneLoad;
 using Seldalia.DXApp.System;
-using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 namespace DXApp.Tests
@@ -44,21 +41,14 @@ namespace DXApp.Tests
         [Fact]
         public void ArtworkKeepsItsPageAndCreditsStartAtTheFirst()
         {
-            InProcess.Boot();
-            EngineHost.Start((int)DXAppConstant.SceneId.InitScene);
-            InProcess.Pump(1.5f);
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.ArtWorkScene);
-            InProcess.Pump(0.5f);
-            EngineHost.Press("Dpad", Gamepad.current, new Vector2(1, 0));
-            EngineHost.Release("Dpad", Gamepad.current);
-            EngineHost.Press("Dpad", Gamepad.current, new Vector2(1, 0));
-            EngineHost.Release("Dpad", Gamepad.current);
+            InProcess.StartAtTop();
+            InProcess.Load(DXAppConstant.SceneId.ArtWorkScene, 0.5f);
+            InProcess.Press("Dpad", 1, 0);
+            InProcess.Press("Dpad", 1, 0);
 
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.CreditScene);
-            InProcess.Pump(0.5f);
+            InProcess.Load(DXAppConstant.SceneId.CreditScene, 0.5f);
             Assert.Equal("Credit_00", InProcess.Sprite("Page"));
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.ArtWorkScene);
-            InProcess.Pump(0.5f);
+            InProcess.Load(DXAppConstant.SceneId.ArtWorkScene, 0.5f);
             Assert.Equal("ArtWork_02", InProcess.Sprite("Page"));
         }
 

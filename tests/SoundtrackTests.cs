@@ -1,9 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using Seldalia.AppCommon.SceneLoad;
 using Seldalia.DXApp.System;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 namespace DXApp.Tests
@@ -161,20 +159,14 @@ namespace DXApp.Tests
         [Fact]
         public void ComingBackShowsTheLastTrackAndVolume()
         {
-            InProcess.Boot();
-            EngineHost.Start((int)DXAppConstant.SceneId.InitScene);
-            InProcess.Pump(1.5f);
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.SoundtrackScene);
-            InProcess.Pump(1f);
-            EngineHost.Press("Dpad", Gamepad.current, new Vector2(1, -1));
-            EngineHost.Release("Dpad", Gamepad.current);
-            EngineHost.Press("Click", Gamepad.current, Vector2.zero);
+            InProcess.StartAtTop();
+            InProcess.Load(DXAppConstant.SceneId.SoundtrackScene, 1f);
+            InProcess.Press("Dpad", 1, -1);
+            InProcess.Press("Click", 0, 0);
             InProcess.Pump(0.5f);
 
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.TopScene);
-            InProcess.Pump(0.3f);
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.SoundtrackScene);
-            InProcess.Pump(1f);
+            InProcess.Load(DXAppConstant.SceneId.TopScene, 0.3f);
+            InProcess.Load(DXAppConstant.SceneId.SoundtrackScene, 1f);
             var show = EngineHost.Describe();
             Assert.Contains("Title [image sprite=SoundTitle_02]", show);
             Assert.Equal("0002", Digits(show, "Total"));

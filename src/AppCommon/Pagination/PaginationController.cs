@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using Seldalia.AppCommon.AssetLoader;
 using Seldalia.AppCommon.MouseUI;
 using Seldalia.AppCommon.RuntimeData;
 using Seldalia.AppCommon.RuntimeDevice;
 using Seldalia.AppCommon.System;
 using UnityEngine;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 
 namespace Seldalia.AppCommon.Pagination
@@ -27,7 +25,7 @@ namespace Seldalia.AppCommon.Pagination
         [SerializeField]
         private PaginationInputViewer inputViewer;
 
-        private string LoadedSpriteAtlasPath { get; set; }
+        private PaginationSpriteAtlasLoader PageSpriteAtlasLoader { get; set; } = new PaginationSpriteAtlasLoader();
         private Sprite[] PageSprites { get; set; }
 
         /// <summary>
@@ -37,12 +35,10 @@ namespace Seldalia.AppCommon.Pagination
         /// <param name="isArt">アートワークの時はページ番号を表示する</param>
         public async Task Init(Action backAction, bool isArt)
         {
-            RemoveSpriteAtlas();
-            string loadPath = Singleton<AssetPathManager>.Instance.PaginationSpriteAtlasPath;
-            var spriteAtlas = await Singleton<AssetLoadManager>.Instance.LoadAsset<SpriteAtlas>(loadPath);
-            LoadedSpriteAtlasPath = loadPath;
-            PageSprites = new Sprite[spriteAtlas.spriteCount];
-            spriteAtlas.GetSprites(PageSprites);
+            PageSpriteAtlasLoader.RemoveSpriteAtlas();
+            await PageSpriteAtlasLoader.LoadSpriteAtlas();
+            PageSprites = new Sprite[PageSpriteAtlasLoader.SpriteAtlasData.spriteCount];
+            PageSpriteAtlasLoader.SpriteAtlasData.GetSprites(PageSprites);
 
             pageNumberText.gameObject.SetActive(isArt);
             ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage);
@@ -98,18 +94,9 @@ namespace Seldalia.AppCommon.Pagination
             pageNumberText.text = string.Format("{0} / {1}", page + 1, PageSprites.Length);
         }
 
-        private void RemoveSpriteAtlas()
-        {
-            if (LoadedSpriteAtlasPath != null)
-            {
-                Singleton<AssetLoadManager>.Instance.RemoveAssetReference(LoadedSpriteAtlasPath);
-                LoadedSpriteAtlasPath = null;
-            }
-        }
-
         private void OnDestroy()
         {
-            RemoveSpriteAtlas();
+            PageSpriteAtlasLoader.RemoveSpriteAtlas();
         }
     }
 }

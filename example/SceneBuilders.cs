@@ -48,7 +48,8 @@ namespace DXApp.Player
             dialogRoot.SetActive(false);
             Add<CommonDialogManager>(dialog, "managerCanvas", Add<Canvas>(dialog), "dialogRoot", dialogRoot,
                 "messageText", Add<Text>(Node("Message", dialogRoot)),
-                "okButton", MakeButton("OkButton", dialogRoot), "cancelButton", MakeButton("CancelButton", dialogRoot));
+                "okButton", MakeButton("OkButton", dialogRoot), "cancelButton", MakeButton("CancelButton", dialogRoot),
+                "dialogMasterDataLoader", Add<DialogMasterDataLoader>(dialog));
 
             var mouse = Node("MouseUI", root);
             var mouseGroup = Add<CanvasGroup>(mouse);

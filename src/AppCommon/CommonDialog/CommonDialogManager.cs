@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Threading.Tasks;
-using Seldalia.AppCommon.AssetLoader;
 using Seldalia.AppCommon.System;
 using Seldalia.AppCommon.UserData;
 using UnityEngine;
@@ -14,8 +13,6 @@ namespace Seldalia.AppCommon.CommonDialog
     /// </summary>
     public class CommonDialogManager : SingletonMonoBehaviour<CommonDialogManager>
     {
-        private const string DialogMasterDataPathFormat = "CommonDialog/DialogMasterData_{0}";
-
         [SerializeField]
         private Canvas managerCanvas;
         [SerializeField]
@@ -26,6 +23,8 @@ namespace Seldalia.AppCommon.CommonDialog
         private Button okButton;
         [SerializeField]
         private Button cancelButton;
+        [SerializeField]
+        private DialogMasterDataLoader dialogMasterDataLoader;
 
         /// <summary>
         /// 開いているダイアログの種類 (閉じている時は None)
@@ -36,16 +35,6 @@ namespace Seldalia.AppCommon.CommonDialog
         /// 開いているダイアログのモデル
         /// </summary>
         private CommonDialogModel OpeningModel { get; set; }
-
-        /// <summary>
-        /// 読み込んだダイアログ文言
-        /// </summary>
-        private DialogMasterData MasterData { get; set; }
-
-        /// <summary>
-        /// 読み込んだダイアログ文言のパス
-        /// </summary>
-        private string LoadedMasterDataPath { get; set; }
 
         private void Start()
         {
@@ -69,28 +58,21 @@ namespace Seldalia.AppCommon.CommonDialog
         {
             OpeningModel = model;
             OpeningDialogType = dialogType;
-            string message = MasterData != null ? MasterData.GetMessage(dialogType) : null;
+            var masterData = dialogMasterDataLoader.MasterData;
+            string message = masterData != null ? masterData.GetMessage(dialogType) : null;
             messageText.text = string.IsNullOrEmpty(message) ? dialogType.ToString() : message;
             cancelButton.gameObject.SetActive(model.CancelAction != null);
             dialogRoot.SetActive(true);
         }
 
         /// <summary>
-        /// 選択中の言語のダイアログ文言を読み込み、前に読み込んだ言語のものを解放する
+        /// 選択中の言語のダイアログ文言を読み込む (前に読み込んだ言語のものは解放される)
         /// </summary>
         public IEnumerator LoadDialogMasterData()
         {
-            string loadPath = string.Format(DialogMasterDataPathFormat, UserDataManager.Instance.SelectedLocalizeLanguage);
-            Task<DialogMasterData> loadTask = Singleton<AssetLoadManager>.Instance.LoadAsset<DialogMasterData>(loadPath);
+            Task loadTask = dialogMasterDataLoader.LoadMasterData();
             yield return new WaitUntil(() => loadTask.IsCompleted);
-
-            if (LoadedMasterDataPath != null)
-            {
-                Singleton<AssetLoadManager>.Instance.RemoveAssetReference(LoadedMasterDataPath);
-            }
-            LoadedMasterDataPath = loadPath;
-            MasterData = loadTask.Result;
-            Debug.LogFormat("ダイアログマスターデータ読み込み：{0}", loadPath);
+            Debug.LogFormat("ダイアログマスターデータ読み込み：{0}", UserDataManager.Instance.SelectedLocalizeLanguage);
         }
 
         /// <summary>

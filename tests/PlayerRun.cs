@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
 using System.Threading;
 using Steamworks;
@@ -19,6 +20,19 @@ namespace DXApp.Tests
     public static class PlayerRun
     {
         private static readonly string[] Fresh = { "DXApp.Player", "DXApp", "UnityEngine" };
+
+        /// <summary>
+        /// The app's Task.Delay timers fire on thread-pool threads. Each test blocks one of them while the
+        /// app runs (on Join, or running the frames in process), and the test host's message loop blocks
+        /// another, so on a two-core machine (two threads at least) a timer waited 0.5 to 1 s for the pool
+        /// to add a thread. Two more at least: the pool starts a thread for a timer at once.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void SpareThreadPoolThreads()
+        {
+            ThreadPool.GetMinThreads(out int workers, out int completionPorts);
+            ThreadPool.SetMinThreads(workers + 2, completionPorts);
+        }
 
         public static string Play(string args, bool paid, params string[] commands)
         {

@@ -1,5 +1,8 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using Seldalia.AppCommon.SceneLoad;
+using Seldalia.AppCommon.System;
+using Seldalia.DXApp.RuntimeData;
 using Seldalia.DXApp.System;
 using UnityEngine;
 using Xunit;
@@ -143,6 +146,18 @@ namespace DXApp.Tests
             Assert.Contains("NextBackground [image sprite=SoundtrackBackground_0]", shows[0]);
             Assert.Contains("NextBackground [image sprite=SoundtrackBackground_1]", shows[1]);
             Assert.Matches(@"PreviousBackground \[image sprite=SoundtrackBackground_0\] \[alpha 0\.[4-9]", shows[1]);
+
+            // A preload of the next sprite that runs past the switch time still switches to that sprite.
+            InProcess.StartAtTop();
+            Singleton<DXAppRuntimeDataManager>.Instance.RunningTime = 3.9f;
+            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.SoundtrackScene);
+            for (int frame = 0; frame < 100 && !EngineHost.Log.ToString().Contains("背景画像の読み込み 番号:1"); frame++)
+            {
+                EngineHost.RunFrame();
+            }
+            Singleton<DXAppRuntimeDataManager>.Instance.RunningTime = 4.5f;
+            InProcess.Pump(0.5f);
+            Assert.Equal("SoundtrackBackground_1", InProcess.Sprite("NextBackground"));
         }
 
         [Fact]
@@ -171,6 +186,14 @@ namespace DXApp.Tests
             Assert.Contains("Title [image sprite=SoundTitle_02]", show);
             Assert.Equal("0002", Digits(show, "Total"));
             Assert.Contains("VolumeSlider [slider 0.56]", show);
+
+            // A seek made before playing applies to that play alone: the restart begins at 0.
+            EngineHost.Drag("TimeSlider", 0.6f);
+            InProcess.Press("Click", 0, 0);
+            InProcess.Pump(0.3f);
+            InProcess.Press("DoubleClick", 0, 0);
+            InProcess.Pump(0.3f);
+            Assert.Contains("[audio clip=Track02 time=0.", EngineHost.Describe());
         }
     }
 }

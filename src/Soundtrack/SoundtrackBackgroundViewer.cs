@@ -71,13 +71,14 @@ namespace Seldalia.DXApp.Soundtrack
         private async void ChangeBackground(CancellationToken cancelToken)
         {
             // 次回の表示予定のスプライトを先に読みこんでおく
-            var nextSpriteNumber = ((int) (Singleton<DXAppRuntimeDataManager>.Instance.RunningTime / this.switchInterval) + 1) % this.backgroundSpriteCount;
+            var nextSwitchCount = (int) (Singleton<DXAppRuntimeDataManager>.Instance.RunningTime / this.switchInterval) + 1;
+            var nextSpriteNumber = nextSwitchCount % this.backgroundSpriteCount;
             Debug.LogFormat("背景画像の読み込み 番号:{0}", nextSpriteNumber);
             await this.BackgroundLoader.LoadingBackground(nextSpriteNumber);
 
-            // Waits only until the next interval boundary; e.g. RunningTime 125, interval 60 gives
-            // 60 - 5 = 55 seconds.
-            var waitTime = this.switchInterval - Singleton<DXAppRuntimeDataManager>.Instance.RunningTime % this.switchInterval;
+            // Waits until the boundary of the preloaded sprite, even when the load ran past it; e.g.
+            // RunningTime 125, interval 60 gives 180 - 125 = 55 seconds.
+            var waitTime = nextSwitchCount * this.switchInterval - Singleton<DXAppRuntimeDataManager>.Instance.RunningTime;
             Debug.LogFormat("待ち時間:{0}秒　経過時間:{1}秒", waitTime, Singleton<DXAppRuntimeDataManager>.Instance.RunningTime);
             // Awaiting an IEnumerator here relies on an awaiter extension from the imported
             // extension namespace.

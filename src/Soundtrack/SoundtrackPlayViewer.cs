@@ -329,10 +329,12 @@ namespace Seldalia.DXApp.Soundtrack
             Debug.Log($"次の曲を再生します。：{targetAudioSource.clip.name}");
             targetAudioSource.time = 0;
             // Resumes from PrePlayingSoundTime only when the loaded track is the one recorded as
-            // last played, so this must run before the index is written below.
+            // last played, so this must run before the index is written below. The stored seek is
+            // used once, so a restart of the same track begins at 0.
             if (Singleton<DXAppRuntimeDataManager>.Instance.CurrentPlayedSoundtrackIndex == PlayingSoundIndex)
             {
                 targetAudioSource.time = PrePlayingSoundTime;
+                PrePlayingSoundTime = 0;
             }
             targetAudioSource.Play();
             // Written only after playback starts, so cancelled loads leave the stored state

@@ -79,6 +79,14 @@ namespace DXApp.Tests
             Assert.Contains("\"Export complete.\"", shows[1]);
             Assert.Equal(20, Exported(Path.Combine(folder, "MUSIC")).Length);
 
+            // A file where the export folder goes: the error dialog, and the storage is unmapped.
+            var blocked = Directory.CreateDirectory(Path.Combine(folder, "blocked")).FullName;
+            File.WriteAllText(Path.Combine(blocked, "MUSIC"), "");
+            SetEnvironment("PS4DXAPP_USB", blocked, 1);
+            var output = Export(Scene + " --platform PS4", "click OkButton", "wait 0.5", "show");
+            Assert.Contains("\"An error occurred.\"", PlayerRun.Shows(output)[1]);
+            Assert.Contains("USBStorageのアンマップ結果：0", output);
+
             // A USB storage on a filesystem smaller than the export needs.
             var small = Directory.CreateDirectory(Path.Combine(folder, "small")).FullName;
             Process.Start("mount", $"-t tmpfs -o size=1m tmpfs {small}").WaitForExit();

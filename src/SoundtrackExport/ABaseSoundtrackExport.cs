@@ -67,7 +67,7 @@ namespace Seldalia.DXApp.SoundtrackExport
             MasterData = masterData;
             // Converts megabytes to bytes for the free-space check; for example, 300 becomes 300 ×
             // 1024 × 1024 = 314,572,800 bytes.
-            RequiredByteCapacity = mb * 1024 * 1024;
+            RequiredByteCapacity = (ulong)mb * 1024 * 1024;
         }
 
         /// <summary>
@@ -90,14 +90,15 @@ namespace Seldalia.DXApp.SoundtrackExport
         /// </summary>
         protected async void ExportSoundtrack()
         {
-            //エクスポート前の処理
-            await PreExportSoundtrack();
-
-            // Pre-export runs outside the try, so its flags decide the early exits below. The
-            // finally still runs PostExportSoundtrack on those early returns, so cleanup happens
-            // on cancel and failure too.
+            // Pre-export runs inside the try, so its flags decide the early exits below and an
+            // exception from it shows the error dialog. The finally still runs
+            // PostExportSoundtrack on those early returns, so cleanup happens on cancel and
+            // failure too.
             try
             {
+                //エクスポート前の処理
+                await PreExportSoundtrack();
+
                 // A cancel here comes from the setup dialogs or device selection in
                 // PreExportSoundtrack, so the cancel dialog is shown before any file is written.
                 if (IsCancelled)

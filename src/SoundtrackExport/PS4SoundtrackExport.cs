@@ -303,9 +303,10 @@ namespace Seldalia.DXApp.SoundtrackExport
             if (ret < 0)
             {
                 Debug.LogErrorFormat("USBStorageのアンマップエラー：{0}", ret);
-                // An unmap failure after a good export still sets IsFailed, so the error dialog is
-                // shown instead of the completion dialog.
+                // An unmap failure after a good export still sets IsFailed and shows the error
+                // dialog instead of the completion dialog.
                 SetFailedErrorType(ret);
+                FailedExportSoundtrack();
             }
         }
 

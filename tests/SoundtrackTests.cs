@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using Seldalia.AppCommon.SceneLoad;
 using Seldalia.AppCommon.System;
 using Seldalia.DXApp.RuntimeData;
 using Seldalia.DXApp.System;
@@ -150,7 +149,7 @@ namespace DXApp.Tests
             // A preload of the next sprite that runs past the switch time still switches to that sprite.
             InProcess.StartAtTop();
             Singleton<DXAppRuntimeDataManager>.Instance.RunningTime = 3.9f;
-            SceneLoadManager.Instance.LoadScene((int)DXAppConstant.SceneId.SoundtrackScene);
+            InProcess.Load(DXAppConstant.SceneId.SoundtrackScene, 0f);
             for (int frame = 0; frame < 100 && !EngineHost.Log.ToString().Contains("背景画像の読み込み 番号:1"); frame++)
             {
                 EngineHost.RunFrame();

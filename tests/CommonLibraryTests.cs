@@ -26,13 +26,13 @@ namespace DXApp.Tests
 
             // The first loader moves on: Track01 is still held by the second.
             InProcess.Wait(first.LoadSoundSource("Track02", CancellationToken.None));
-            first.RemoveUnnecessaryAssetReferense();
+            first.RemoveUnnecessaryAssetReference();
             Assert.Same(clip, Resources.Load<AudioClip>(Track + "1"));
 
             // The last reference goes: the clip is released, a new load reads it again.
-            second.RemoveAllAssetReferense();
+            second.RemoveAllAssetReference();
             Assert.NotSame(clip, Resources.Load<AudioClip>(Track + "1"));
-            first.RemoveAllAssetReferense();
+            first.RemoveAllAssetReference();
         }
 
         [Fact]
@@ -44,7 +44,7 @@ namespace DXApp.Tests
             Assert.Null(loader.SoundSourceAudioClip);
             var loaded = Resources.Load<AudioClip>(Track + "3");
 
-            loader.RemoveUnnecessaryAssetReferense();
+            loader.RemoveUnnecessaryAssetReference();
             Assert.NotSame(loaded, Resources.Load<AudioClip>(Track + "3"));
         }
 

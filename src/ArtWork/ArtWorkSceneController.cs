@@ -34,7 +34,7 @@ namespace Seldalia.DXApp.ArtWork
         {
             paginationController.InactiveArtImageInputViewer();
             // Keeps the current page so reopening artwork resumes on the same page.
-            Singleton<RuntimeDataManager>.Instance.SelectedPageInArtWorkScene = Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage;
+            Singleton<RuntimeDataManager>.Instance.SelectedPageInArtWorkScene = Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage;
         }
 
         public override async Task PostImmediatelyLoadScene()
@@ -50,7 +50,7 @@ namespace Seldalia.DXApp.ArtWork
         private async Task Init()
         {
             UpdateSceneCanvas();
-            Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage = Singleton<RuntimeDataManager>.Instance.SelectedPageInArtWorkScene;
+            Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage = Singleton<RuntimeDataManager>.Instance.SelectedPageInArtWorkScene;
             Singleton<AssetPathManager>.Instance.SetArtSprite();
 
             //ページネーションの初期化

@@ -43,7 +43,7 @@ namespace Seldalia.DXApp.Credit
         {
             UpdateSceneCanvas();
             // Credits always open on the first page, unlike artwork, which resumes its last page.
-            Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage = 0;
+            Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage = 0;
             Singleton<AssetPathManager>.Instance.SetCreditSprite();
 
             //ページネーションの初期化

@@ -68,7 +68,7 @@ namespace Seldalia.DXApp.RuntimeData
         /// <summary>
         /// 最後に再生したサウンドの再生時間を取得・設定をする値
         /// </summary>
-        public float CurrentPlayedSoundtrackPlaytime
+        public float CurrentPlayedSoundtrackPlayTime
         {
             // Length in seconds of the last played clip, shown again when the screen reopens.
             get { return TargetSoundRuntimeModel.CurrentPlayedSoundtrackPlayTime; }

@@ -52,7 +52,7 @@ namespace Seldalia.DXApp.Soundtrack
         /// <remarks>
         /// シーンを開く時にまとめて解放すると読み込みが重くなるため別で用意
         /// </remarks>
-        public void RemoveUnnecessaryAssetReferense()
+        public void RemoveUnnecessaryAssetReference()
         {
             foreach (var assetPath in RemoveAssetPathList)
             {
@@ -65,7 +65,7 @@ namespace Seldalia.DXApp.Soundtrack
         /// <summary>
         /// シーン終了時に読み込んだアセットを解放する
         /// </summary>
-        public void RemoveAllAssetReferense()
+        public void RemoveAllAssetReference()
         {
             if (LoadAssetPath != null)
             {
@@ -76,7 +76,7 @@ namespace Seldalia.DXApp.Soundtrack
             // been let go.
             SoundSourceAudioClip = null;
 
-            RemoveUnnecessaryAssetReferense();
+            RemoveUnnecessaryAssetReference();
         }
     }
 }

@@ -186,7 +186,7 @@ namespace Seldalia.DXApp.Soundtrack
         {
             // サウンドトラック表示でスクロールする必要があるか
             int topShowingSoundIndex = targetSoundtrackListViewer.GetShowingTopSoundtrackIndex();
-            int makVisibleOneSceneViewCount = targetSoundtrackListViewer.MaxVisibleViewCount;
+            int maxVisibleOneSceneViewCount = targetSoundtrackListViewer.MaxVisibleViewCount;
 
             // 上の場合
             if (topShowingSoundIndex >= soundIndex)
@@ -202,11 +202,11 @@ namespace Seldalia.DXApp.Soundtrack
                 }
             }
             // 下の場合
-            else if (topShowingSoundIndex + makVisibleOneSceneViewCount - 1 <= soundIndex)
+            else if (topShowingSoundIndex + maxVisibleOneSceneViewCount - 1 <= soundIndex)
             {
                 // サウンドトラックを一段上げる
                 targetSoundtrackListViewer.ScrollTargetSoundtrackIndex(
-                    soundIndex - makVisibleOneSceneViewCount + 2);
+                    soundIndex - maxVisibleOneSceneViewCount + 2);
             }
 
             SelectSoundtrackView(soundIndex);

@@ -72,7 +72,7 @@ namespace Seldalia.DXApp.Soundtrack
         // 前の選択した曲情報
         private int PreSelectSoundNameIndex { get; set; } = default;
         // 現在までスクロールした値
-        private float CurrntScrollValue { get; set; } = default;
+        private float CurrentScrollValue { get; set; } = default;
         private float MaxScrollValue { get; set; } = default;
 
         private Action ClickListCellViewAction { get; set; } = default;
@@ -251,10 +251,10 @@ namespace Seldalia.DXApp.Soundtrack
 
         public void UpdateScrollValue(float value)
         {
-            if (!TryUpdateCurrntScrollValue(value))
+            if (!TryUpdateCurrentScrollValue(value))
                 return;
 
-            verticalScrollbar.value = CurrntScrollValue / MaxScrollValue;
+            verticalScrollbar.value = CurrentScrollValue / MaxScrollValue;
         }
 
         /// <summary>
@@ -266,20 +266,20 @@ namespace Seldalia.DXApp.Soundtrack
             float scrollValue = MaxScrollValue * scrollRate;
 
             // 整数値の違いを比較し、違う場合は、始点と終点の値の違いを足す
-            if (Mathf.RoundToInt(CurrntScrollValue) != Mathf.RoundToInt(scrollValue))
+            if (Mathf.RoundToInt(CurrentScrollValue) != Mathf.RoundToInt(scrollValue))
             {
-                float diffValue = CurrntScrollValue - scrollValue;
-                if (!TryUpdateCurrntScrollValue(diffValue))
+                float diffValue = CurrentScrollValue - scrollValue;
+                if (!TryUpdateCurrentScrollValue(diffValue))
                     return;
             }
 
             // ビューのポジションを更新し、アクティブビューを更新する
-            targetContainerRectTransform.localPosition = new Vector2(targetContainerRectTransform.localPosition.x, CurrntScrollValue);
+            targetContainerRectTransform.localPosition = new Vector2(targetContainerRectTransform.localPosition.x, CurrentScrollValue);
             UpdateViewObjects();
 
             // スクロールの上・下ボタンの処理を追加
-            verticalUpScrollButton.interactable = !(CurrntScrollValue == 0.0f);
-            verticalDownScrollButton.interactable = !(CurrntScrollValue == MaxScrollValue);
+            verticalUpScrollButton.interactable = !(CurrentScrollValue == 0.0f);
+            verticalDownScrollButton.interactable = !(CurrentScrollValue == MaxScrollValue);
 
             // カーソルUIを配置するビューを検索する
             var cellViewer = TargetSoundtrackListCellViewers.FirstOrDefault(viewer => viewer.SoundIndex == Singleton<DXAppRuntimeDataManager>.Instance.CurrentSelectedSoundtrackIndex);
@@ -298,7 +298,7 @@ namespace Seldalia.DXApp.Soundtrack
         /// スクロールした数値を更新できた： true
         /// スクロールした数値を更新できない：false
         /// </returns>
-        private bool TryUpdateCurrntScrollValue(float updateScrollValue)
+        private bool TryUpdateCurrentScrollValue(float updateScrollValue)
         {
             // 更新できる回数
             float trySetCount = updateScrollValue / amountMoveInScrolling;
@@ -308,17 +308,17 @@ namespace Seldalia.DXApp.Soundtrack
             if (Math.Abs(setValue) < amountMoveInScrolling)
                 return false;
 
-            CurrntScrollValue -= setValue;
-            CurrntScrollValue = Mathf.Clamp(CurrntScrollValue, 0, MaxScrollValue);
+            CurrentScrollValue -= setValue;
+            CurrentScrollValue = Mathf.Clamp(CurrentScrollValue, 0, MaxScrollValue);
 
             // 現在の値の数値の差が設定した数値未満の時、端の値にする
-            if (CurrntScrollValue < amountMoveInScrolling)
+            if (CurrentScrollValue < amountMoveInScrolling)
             {
-                CurrntScrollValue = 0.0f;
+                CurrentScrollValue = 0.0f;
             }
-            else if (CurrntScrollValue > Mathf.FloorToInt(MaxScrollValue - amountMoveInScrolling))
+            else if (CurrentScrollValue > Mathf.FloorToInt(MaxScrollValue - amountMoveInScrolling))
             {
-                CurrntScrollValue = MaxScrollValue;
+                CurrentScrollValue = MaxScrollValue;
             }
 
             return true;
@@ -329,7 +329,7 @@ namespace Seldalia.DXApp.Soundtrack
         /// </summary>
         private void UpdateViewObjects()
         {
-            int topSoundtrackIndex = Mathf.RoundToInt((CurrntScrollValue - margin) / (targetSoundtrackListCellViewerPrefab.Height + viewObjectInterval));
+            int topSoundtrackIndex = Mathf.RoundToInt((CurrentScrollValue - margin) / (targetSoundtrackListCellViewerPrefab.Height + viewObjectInterval));
             topSoundtrackIndex = Mathf.Max(topSoundtrackIndex, 0);
             if (topSoundtrackIndex == TopViewSoundtrackIndex)
                 return;
@@ -357,7 +357,7 @@ namespace Seldalia.DXApp.Soundtrack
                 return;
 
             float setScrollValue = (targetSoundtrackIndex * (targetSoundtrackListCellViewerPrefab.Height + viewObjectInterval)) + margin;
-            UpdateScrollValue(CurrntScrollValue - setScrollValue);
+            UpdateScrollValue(CurrentScrollValue - setScrollValue);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Seldalia.DXApp.Soundtrack
         public int GetShowingTopSoundtrackIndex()
         {
             float viewObjectPositionY = Mathf.Abs(GetViewObjectPosition(TopViewSoundtrackIndex).y);
-            float contentTopPosY = CurrntScrollValue - targetSoundtrackListCellViewerPrefab.Height;
+            float contentTopPosY = CurrentScrollValue - targetSoundtrackListCellViewerPrefab.Height;
             Debug.LogFormat("viewPosY:{0} contentTopPosY:{1}", viewObjectPositionY, contentTopPosY);
             // 上に１つ分のオブジェクトが見切れているなら
             if (viewObjectPositionY <= contentTopPosY)

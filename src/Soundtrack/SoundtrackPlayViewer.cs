@@ -142,7 +142,7 @@ namespace Seldalia.DXApp.Soundtrack
             SoundSourceLoadTaskCancelTokenSource?.Dispose();
             SoundSourceLoadTaskCancelTokenSource = null;
 
-            PlaySoundSourceLoader.RemoveAllAssetReferense();
+            PlaySoundSourceLoader.RemoveAllAssetReference();
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace Seldalia.DXApp.Soundtrack
                 // The stored index must lie within TargetSoundInfoArray.
                 string soundSpriteName = MasterData.TargetSoundInfoArray[soundIndex].SoundTitleSpriteName;
                 targetSoundtrackPlayInfoViewer.SetSoundTitleSprite(SoundtrackUISpriteAtlas.GetSprite(soundSpriteName));
-                targetSoundtrackPlayInfoViewer.SetPlayTime(Singleton<DXAppRuntimeDataManager>.Instance.CurrentPlayedSoundtrackPlaytime);
+                targetSoundtrackPlayInfoViewer.SetPlayTime(Singleton<DXAppRuntimeDataManager>.Instance.CurrentPlayedSoundtrackPlayTime);
             }
         }
 
@@ -269,7 +269,7 @@ namespace Seldalia.DXApp.Soundtrack
                 SoundSourceLoadTaskCancelTokenSource.Dispose();
                 SoundSourceLoadTaskCancelTokenSource = null;
 
-                PlaySoundSourceLoader.RemoveUnnecessaryAssetReferense();
+                PlaySoundSourceLoader.RemoveUnnecessaryAssetReference();
             }
 
             // A non-null source marks a load in progress until UpdateSoundSource finishes with it.
@@ -304,7 +304,7 @@ namespace Seldalia.DXApp.Soundtrack
                 return;
             }
 
-            PlaySoundSourceLoader.RemoveUnnecessaryAssetReferense();
+            PlaySoundSourceLoader.RemoveUnnecessaryAssetReference();
 
             targetSoundtrackPlayInfoViewer.SetPlayTime(PlaySoundSourceLoader.SoundSourceAudioClip.length);
             targetSoundtrackPlayInfoViewer.SetSoundTitleSprite(SoundtrackUISpriteAtlas.GetSprite(soundInfo.SoundTitleSpriteName));
@@ -340,7 +340,7 @@ namespace Seldalia.DXApp.Soundtrack
             // Written only after playback starts, so cancelled loads leave the stored state
             // unchanged.
             Singleton<DXAppRuntimeDataManager>.Instance.CurrentPlayedSoundtrackIndex = PlayingSoundIndex;
-            Singleton<DXAppRuntimeDataManager>.Instance.CurrentPlayedSoundtrackPlaytime = PlaySoundSourceLoader.SoundSourceAudioClip.length;
+            Singleton<DXAppRuntimeDataManager>.Instance.CurrentPlayedSoundtrackPlayTime = PlaySoundSourceLoader.SoundSourceAudioClip.length;
 
             // Clearing the source ends IsProcessingPlaySound. That lets the end check fire and
             // lets PlayNextSoundtrack act again.

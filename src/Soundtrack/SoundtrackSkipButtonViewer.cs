@@ -83,12 +83,12 @@ namespace Seldalia.DXApp.Soundtrack
         private void UpdateSkipButtonSize()
         {
             //スクロールバーにおいて、スクロールしている長さを取得
-            float scrollingHeigh = ScrollbarHeight * (listScrollbar.value);
+            float scrollingHeight = ScrollbarHeight * (listScrollbar.value);
 
             //スクロールハンドルの高さとスクロールバーの高さから、移動に合わせて「楽曲の読み飛ばしボタンの1つ前の曲に戻るボタン」の上部の座標を定める
-            skipPreviousButtonRectTransform.offsetMin = new Vector2(0, ScrollbarHeight - scrollingHeigh + GetChangeHandleHeight());
+            skipPreviousButtonRectTransform.offsetMin = new Vector2(0, ScrollbarHeight - scrollingHeight + GetChangeHandleHeight());
             //スクロールハンドルの高さとスクロールバーの高さから、移動に合わせて「楽曲の読み飛ばしボタンの1つ後の曲に進むボタン」の上部の座標を定める
-            skipNextButtonRectTransform.offsetMax = new Vector2(0, -(scrollingHeigh + ScrollbarHandleHeight - GetChangeHandleHeight()));
+            skipNextButtonRectTransform.offsetMax = new Vector2(0, -(scrollingHeight + ScrollbarHandleHeight - GetChangeHandleHeight()));
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Seldalia.AppCommon.Pagination
             PageSpriteAtlasLoader.SpriteAtlasData.GetSprites(PageSprites);
 
             pageNumberText.gameObject.SetActive(isArt);
-            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage);
+            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage);
 
             inputViewer.Init(PreviousPage, NextPage, backAction);
             inputViewer.Active();
@@ -75,12 +75,12 @@ namespace Seldalia.AppCommon.Pagination
 
         private void PreviousPage()
         {
-            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage - 1);
+            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage - 1);
         }
 
         private void NextPage()
         {
-            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage + 1);
+            ShowPage(Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage + 1);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Seldalia.AppCommon.Pagination
         private void ShowPage(int page)
         {
             page = Mathf.Clamp(page, 0, PageSprites.Length - 1);
-            Singleton<RuntimeDataManager>.Instance.CurrntSelectedPage = page;
+            Singleton<RuntimeDataManager>.Instance.CurrentSelectedPage = page;
             pageImage.sprite = PageSprites[page];
             pageNumberText.text = string.Format("{0} / {1}", page + 1, PageSprites.Length);
         }

@@ -10,7 +10,7 @@ namespace Seldalia.AppCommon.RuntimeData
         /// <summary>
         /// 現在選択しているページ
         /// </summary>
-        public int CurrntSelectedPage { get; set; }
+        public int CurrentSelectedPage { get; set; }
 
         /// <summary>
         /// アートワークシーンで最後に選択していたページ

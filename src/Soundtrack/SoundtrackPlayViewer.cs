@@ -293,7 +293,7 @@ namespace Seldalia.DXApp.Soundtrack
             }
             catch (TaskCanceledException)
             {
-                Debug.Log($"再生遅延の中断");
+                Debug.Log("再生遅延の中断");
                 return;
             }
             // A cancel can land after both tasks have already finished without throwing. This
@@ -604,7 +604,7 @@ namespace Seldalia.DXApp.Soundtrack
             targetAudioSource.volume = 0;
             Singleton<DXAppRuntimeDataManager>.Instance.IsMute = true;
             targetSoundtrackPlayInfoViewer.UpdateSoundVolume(targetAudioSource.volume);
-            Debug.Log($"ミュートON");
+            Debug.Log("ミュートON");
         }
 
         /// <summary>
@@ -619,7 +619,7 @@ namespace Seldalia.DXApp.Soundtrack
             targetAudioSource.volume = Singleton<DXAppRuntimeDataManager>.Instance.SoundVolume / MaxSoundVolume;
             Singleton<DXAppRuntimeDataManager>.Instance.IsMute = false;
             targetSoundtrackPlayInfoViewer.UpdateSoundVolume(targetAudioSource.volume);
-            Debug.Log($"ミュートOFF");
+            Debug.Log("ミュートOFF");
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace Seldalia.DXApp.Soundtrack
         private void UpdateSkipButtonSize()
         {
             //スクロールバーにおいて、スクロールしている長さを取得
-            float scrollingHeight = ScrollbarHeight * (listScrollbar.value);
+            float scrollingHeight = ScrollbarHeight * listScrollbar.value;
 
             //スクロールハンドルの高さとスクロールバーの高さから、移動に合わせて「楽曲の読み飛ばしボタンの1つ前の曲に戻るボタン」の上部の座標を定める
             skipPreviousButtonRectTransform.offsetMin = new Vector2(0, ScrollbarHeight - scrollingHeight + GetChangeHandleHeight());

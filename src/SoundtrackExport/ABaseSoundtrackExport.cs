@@ -1,4 +1,3 @@
-using UnityEngine.Events;
 using Seldalia.AppCommon.AssetLoader;
 using Seldalia.AppCommon.CommonDialog;
 using Seldalia.AppCommon.System;
@@ -6,15 +5,12 @@ using Seldalia.DXApp.Soundtrack;
 using Seldalia.DXApp.System;
 using Seldalia.AppCommon.Extension;
 using UnityEngine;
-using CommonDialogModel = Seldalia.AppCommon.CommonDialog.CommonDialogModel;
 using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Debug = UnityEngine.Debug;
-
-using CommonDialogType = global::Seldalia.AppCommon.CommonDialog.CommonDialogType;
 
 namespace Seldalia.DXApp.SoundtrackExport
 {
@@ -257,8 +253,7 @@ namespace Seldalia.DXApp.SoundtrackExport
         protected async Task<byte[]> GetSoundSourceBytes(string soundSourceName)
         {
             // サウンドウェアのファイル参照場所取得
-            var singleton = SingletonMonoBehaviour<DXAppAssetPathManager>.Instance;
-            var loadAssetPath = singleton.GetByteSoundSourcePath(soundSourceName);
+            var loadAssetPath = SingletonMonoBehaviour<DXAppAssetPathManager>.Instance.GetByteSoundSourcePath(soundSourceName);
             // 音源のバイナリTextをアセットから読み込む
             var data = await Singleton<AssetLoadManager>.Instance.LoadAsset<TextAsset>(loadAssetPath);
             Debug.LogFormat("TextAssetの読み込み：{0}\n{1}", (data != null).ToString(), loadAssetPath);

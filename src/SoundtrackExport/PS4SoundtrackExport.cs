@@ -4,13 +4,10 @@ using Seldalia.AppCommon.CommonDialog;
 using Seldalia.AppCommon.Extension;
 using Seldalia.AppCommon.System;
 using UnityEngine;
-using CommonDialogModel = Seldalia.AppCommon.CommonDialog.CommonDialogModel;
 using System;
 using System.IO;
 using System.Threading.Tasks;
 using Debug = UnityEngine.Debug;
-
-using CommonDialogType = global::Seldalia.AppCommon.CommonDialog.CommonDialogType;
 
 namespace Seldalia.DXApp.SoundtrackExport
 {
@@ -178,10 +175,9 @@ namespace Seldalia.DXApp.SoundtrackExport
         {
             // Returns at once when an earlier step cancelled or failed, so the device is never
             // touched after an error.
-            switch (true)
+            if (IsCancelled || IsFailed)
             {
-                case var _ when IsCancelled || IsFailed:
-                    return;
+                return;
             }
 
             int ret = SetUSBDevice();
@@ -216,16 +212,15 @@ namespace Seldalia.DXApp.SoundtrackExport
             if (!IsCapacityEnough(availableSpace))
             {
                 // 容量不足
-                SetFailedErrorType(-2);
+                SetFailedErrorType((int)PS4USBErrorType.NotCapacity);
             }
         }
 
         private bool MapUSB()
         {
-            switch (true)
+            if (IsCancelled || IsFailed)
             {
-                case var _ when IsCancelled || IsFailed:
-                    return false;
+                return false;
             }
 
             var dialogModel = new CommonDialogModel(
@@ -256,10 +251,9 @@ namespace Seldalia.DXApp.SoundtrackExport
 
         private string GetMountDirectoryPath()
         {
-            switch (true)
+            if (IsCancelled || IsFailed)
             {
-                case var _ when IsCancelled || IsFailed:
-                    return "";
+                return "";
             }
 
             // Capacity is 256, and that same value is passed as the buffer size so the native side

@@ -62,8 +62,7 @@ namespace Seldalia.DXApp.SoundtrackExport
 
                 // 選択ダイアログの更新
                 ret = UpdateUSBStorageDialog();
-                // int to enum
-                status = (PS4DialogStatus)global::System.Enum.ToObject(typeof(PS4DialogStatus), ret);
+                status = (PS4DialogStatus)ret;
                 // Any status other than Showing ends the loop, including unknown codes, and that
                 // status is returned as-is.
                 switch (status)

@@ -33,7 +33,7 @@ namespace Seldalia.DXApp.SoundtrackExport
             {
                 // A second request while the native picker is open is dropped so only one picker
                 // runs at a time.
-                Debug.LogWarning($"すでにフォルダ選択を開いているため、処理しない");
+                Debug.LogWarning("すでにフォルダ選択を開いているため、処理しない");
                 return;
             }
 
